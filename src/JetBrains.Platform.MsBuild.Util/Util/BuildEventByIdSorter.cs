@@ -4,6 +4,7 @@ using System.Text;
 using JetBrains.Annotations;
 using JetBrains.Util;
 using Microsoft.Build.Framework;
+using ILogger = JetBrains.Util.ILogger;
 
 namespace JetBrains.Platform.MsBuild.Util
 {

@@ -5,6 +5,7 @@ using JetBrains.Annotations;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
 using Microsoft.Build.Framework;
+using ILogger = JetBrains.Util.ILogger;
 
 namespace JetBrains.Platform.MsBuild.Util
 {
