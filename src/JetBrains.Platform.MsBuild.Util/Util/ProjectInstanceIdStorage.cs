@@ -40,6 +40,11 @@ namespace JetBrains.Platform.MsBuild.Util
 
         myIdsToRealProjects[context.ProjectInstanceId] = projectFile;
       }
+      else if (myRealProjectsFileNames.Contains(projectFile))
+      {
+        myRealProjectFilesToRelativeIds[projectFile].Add(context.ProjectInstanceId);
+        myIdsToRealProjects[context.ProjectInstanceId] = projectFile;
+      }
 
       if (myRealProjectsFileNames.Contains(projectFile))
         return;
