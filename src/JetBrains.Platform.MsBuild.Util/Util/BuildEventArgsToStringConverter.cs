@@ -38,33 +38,29 @@ namespace JetBrains.Platform.MsBuild.Util
 
     private static string GetPresentableString(BuildFinishedEventArgs e)
     {
-      var result = string.Format("Type={0}; SenderName={1}; Succeded={2}; Message={3}",
+      return string.Format("Type={0}; SenderName={1}; Succeded={2}; Message={3}",
         e.GetType(), e.SenderName, e.Succeeded, e.Message);
-      return result;
     }
 
     private static string GetPresentableString(BuildStartedEventArgs e)
     {
-      var result = string.Format("Type={0}; SenderName={1}; Message={2}",
+      return string.Format("Type={0}; SenderName={1}; Message={2}",
         e.GetType(), e.SenderName, e.Message);
-      return result;
     }
 
     private static string GetPresentableString(BuildErrorEventArgs e)
     {
-      var result = string.Format(
+      return string.Format(
         "Type={0}; SenderName={1}; Message={2}; ProjectFile={3}; File={4}; Subcategory={5}; LineNumber={6}; EndLineNumber={7}; ColumnNumber={8}; EndColumnNumber={9}; Code={10}",
         e.GetType(), e.SenderName, e.Message, e.ProjectFile, e.File,
         e.Subcategory, e.LineNumber, e.EndLineNumber, e.ColumnNumber, e.EndColumnNumber,
         e.Code);
-      return result;
     }
 
     private static string GetPresentableString(ProjectFinishedEventArgs e)
     {
-      var result = string.Format("Type={0}; SenderName={1}; Succeded={2}; Message={3}; ProjectFile={4}",
+      return string.Format("Type={0}; SenderName={1}; Succeded={2}; Message={3}; ProjectFile={4}",
         e.GetType(), e.SenderName, e.Succeeded, e.Message, e.ProjectFile);
-      return result;
     }
 
     private static string GetPresentableString(ProjectStartedEventArgs e)
@@ -72,55 +68,47 @@ namespace JetBrains.Platform.MsBuild.Util
       int contextId = e.BuildEventContext.ProjectInstanceId;
       int parentContextId = e.GetParentProjectInstanceId();
 
-      var result = string.Format("Type={0}; SenderName={1}; Message={2}; ProjectFile={3}; ContextId={4}; ParentContextId={5}",
+      return string.Format("Type={0}; SenderName={1}; Message={2}; ProjectFile={3}; ContextId={4}; ParentContextId={5}",
         e.GetType(), e.SenderName, e.Message, e.ProjectFile, contextId, parentContextId);
-
-      return result;
     }
 
     private static string GetPresentableString(BuildWarningEventArgs e)
     {
-      var result = string.Format(
+      return string.Format(
         "Type={0}; SenderName={1}; Message={2}; ProjectFile={3}; File={4}; Subcategory={5}; LineNumber={6}; EndLineNumber={7}; ColumnNumber={8}; EndColumnNumber={9}; Code={10}",
         e.GetType(), e.SenderName, e.Message, e.ProjectFile, e.File,
         e.Subcategory, e.LineNumber, e.EndLineNumber, e.ColumnNumber, e.EndColumnNumber,
         e.Code);
-      return result;
     }
 
     private static string GetPresentableString(BuildMessageEventArgs e)
     {
-      var result = string.Format("Type={0}; SenderName={1}; Message={2}; Importance={3}",
+      return string.Format("Type={0}; SenderName={1}; Message={2}; Importance={3}",
         e.GetType(), e.SenderName, e.Message, e.Importance);
-      return result;
     }
 
     private static string GetPresentableString(TargetStartedEventArgs e)
     {
-      var result = string.Format("Type={0}; SenderName={1}; Message={2}; TargetName={3}; ParentTarget={4}",
+      return string.Format("Type={0}; SenderName={1}; Message={2}; TargetName={3}; ParentTarget={4}",
         e.GetType(), e.SenderName, e.Message, e.TargetName, e.ParentTarget);
-      return result;
     }
 
     private static string GetPresentableString(TargetFinishedEventArgs e)
     {
-      var result = string.Format("Type={0}; SenderName={1}; Message={2}; TargetName={3}; Succeeded={4}; ProjectFile={5}",
+      return string.Format("Type={0}; SenderName={1}; Message={2}; TargetName={3}; Succeeded={4}; ProjectFile={5}",
         e.GetType(), e.SenderName, e.Message, e.TargetName, e.Succeeded, e.ProjectFile);
-      return result;
     }
 
     private static string GetPresentableString(TaskStartedEventArgs e)
     {
-      var result = string.Format("Type={0}; SenderName={1}; Message={2}; TaskName={3}; ProjectFile={4}",
+      return string.Format("Type={0}; SenderName={1}; Message={2}; TaskName={3}; ProjectFile={4}",
         e.GetType(), e.SenderName, e.Message, e.TaskName, e.ProjectFile);
-      return result;
     }
 
     private static string GetPresentableString(TaskFinishedEventArgs e)
     {
-      var result = string.Format("Type={0}; SenderName={1}; Message={2}; TaskName={3}; Succeeded={4}; ProjectFile={5}",
+      return string.Format("Type={0}; SenderName={1}; Message={2}; TaskName={3}; Succeeded={4}; ProjectFile={5}",
         e.GetType(), e.SenderName, e.Message, e.TaskName, e.Succeeded, e.ProjectFile);
-      return result;
     }
   }
 }
