@@ -21,8 +21,8 @@ namespace JetBrains.Platform.MsBuild.Util
       var leftEvents = new List<ProjectStartedEventArgs>();
       foreach (var startedEventArgs in inputEvents)
       {
-        var sfp = FileSystemPath.TryParse(startedEventArgs.ProjectFile);
-        if (projectFilesHashSet.Contains(sfp))
+        var projectFile = FileSystemPath.TryParse(startedEventArgs.ProjectFile);
+        if (projectFilesHashSet.Contains(projectFile))
           sortedEvents.Add(startedEventArgs);
         else
           leftEvents.Add(startedEventArgs);
@@ -67,9 +67,9 @@ namespace JetBrains.Platform.MsBuild.Util
         builder.AppendLine("BuildEventByIdSorter. start");
 
         builder.AppendLine("BuildEventByIdSorter. realProjectsFilePaths start");
-        foreach (var msBuildLogFilesForAllProject in realProjectsFilePaths)
+        foreach (var realProjectFilePath in realProjectsFilePaths)
         {
-          builder.AppendLine("BuildEventByIdSorter. " + msBuildLogFilesForAllProject);
+          builder.AppendLine("BuildEventByIdSorter. " + realProjectFilePath);
         }
         builder.AppendLine("BuildEventByIdSorter. realProjectsFilePaths stop");
 
